@@ -1,0 +1,7 @@
+namespace FourSquare.Domain.Entities
+{
+    public class ExploreItem
+    {
+        public Venue Venue { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace FourSquare.Domain.Entities
+{
+    public class Meta
+    {
+        public string Code { get; set; }
+    }
+}
