@@ -12,9 +12,11 @@ namespace FourSquare.Core
 
         public string Uri { get;set;}
 
+        public static string Host { get; set; } = "https://api.foursquare.com";
+
         public string PostAction()
         {
-            HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(this.Uri);
+            HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(this.Uri.Replace("https://api.foursquare.com", Host));
             webRequest.Method = "POST";
             webRequest.PreAuthenticate = true;
             webRequest.ContentType = "application/x-www-form-urlencoded";
@@ -35,7 +37,7 @@ namespace FourSquare.Core
 
         public string GetResponse()
         {
-            WebRequest webRequest = WebRequest.Create(this.Uri);
+            WebRequest webRequest = WebRequest.Create(this.Uri.Replace("https://api.foursquare.com", Host));
             WebResponse webResponse = webRequest.GetResponse();
             string result = "";
             using (Stream dataStream = webResponse.GetResponseStream())
