@@ -32,7 +32,10 @@ namespace FourSquare.Core
                     sw.Close();
                 }
             }
-            return ""; 
+            using (StreamReader reader = new StreamReader(webRequest.GetResponse().GetResponseStream()))
+            {
+                return reader.ReadToEnd();
+            }
         }
 
         public string GetResponse()

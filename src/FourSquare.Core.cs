@@ -274,6 +274,8 @@ namespace FourSquare.Core
 
         public void LikeVenue(string venueId, Enumerations.Likes likes)
         {
+            this._apiAccess.Uri = string.Format("https://api.foursquare.com/v2/venues/{0}/like?set={1}&oauth_token={2}&v={3}", venueId, (int)likes, this._accessToken, _fourSqaureVersion);
+            this._apiAccess.PostAction();
         }
 
         public User GetUserById(string userId)
