@@ -100,13 +100,14 @@ namespace FourSquareApi
                 case "GET venues/{id}/likes":
                     return new JObject { ["likes"] = Likes(Venue(path[2])) };
                 case "POST venues/{id}/like":
-                    JArray likes = (JArray)Venue(path[2])["likes"];
+                    JObject liked = Venue(path[2]);
+                    JArray likes = (JArray)liked["likes"];
                     if (Param("set") != "0" && Param("set") != "1")
                         throw new ApiError(400, "param_error", "Parameter set must be 0 or 1");
                     likes.Where(id => (string)id == (string)me["id"]).ToList().ForEach(id => id.Remove());
                     if (Param("set") == "1")
                         likes.Add(me["id"]);
-                    return new JObject { ["likes"] = Likes(Venue(path[2])) };
+                    return new JObject { ["likes"] = Likes(liked) };
             }
             if (route == "GET venues/" + path[2])
                 return new JObject { ["venue"] = Summary(Venue(path[2])) };
