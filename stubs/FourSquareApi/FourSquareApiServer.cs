@@ -148,7 +148,8 @@ namespace FourSquareApi
 
         JObject Items(IEnumerable<JToken> items)
         {
-            return Items(items.Count(), items);
+            List<JToken> list = items.ToList();
+            return Items(list.Count, list);
         }
 
         IEnumerable<T> Limit<T>(IEnumerable<T> items)
