@@ -16,7 +16,7 @@ namespace Example
                 Console.WriteLine(string.Format("  {0} ({1}), {2}", venue.Name, venue.Id, venue.Location.Address));
 
             Console.WriteLine("Newest tips of Café Einstein:");
-            foreach (Tip tip in core.GetVenueTips("v1", offset: 0).Items)
+            foreach (Tip tip in core.GetVenueTips("v1").Items)
                 Console.WriteLine(string.Format("  {0:yyyy-MM-dd}: {1}", DateTimeOffset.FromUnixTimeSeconds(tip.CreatedAt), tip.Text));
 
             core.CheckIn("v5");

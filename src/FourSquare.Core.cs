@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
+using System.Net;
 using System.Text;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
@@ -108,7 +110,7 @@ namespace FourSquare.Core
 
         public List<Venue> GetNearVenue(string venueName,int limit=10)
         {
-            _apiAccess.Uri = string.Format("https://api.foursquare.com/v2/venues/search?near={0}&oauth_token={1}&v={2}&limit={3}", venueName, this._accessToken, _fourSqaureVersion,limit);
+            _apiAccess.Uri = string.Format("https://api.foursquare.com/v2/venues/search?near={0}&oauth_token={1}&v={2}&limit={3}", WebUtility.UrlEncode(venueName), this._accessToken, _fourSqaureVersion,limit);
             string result = _apiAccess.GetResponse();
             List<Venue> listOfVenue = GetResultList<Venue>(result,"response.venues");
             return listOfVenue;
@@ -116,13 +118,13 @@ namespace FourSquare.Core
 
         public List<Venue> GetVenueByLatLong(decimal latitude,decimal longitude,int limit = 10)
         {
-            _apiAccess.Uri = string.Format("https://api.foursquare.com/v2/venues/search?ll={0},{1}&oauth_token={2}&v={3}&limit={4}", latitude, longitude, this._accessToken, _fourSqaureVersion,limit);
+            _apiAccess.Uri = string.Format(CultureInfo.InvariantCulture, "https://api.foursquare.com/v2/venues/search?ll={0},{1}&oauth_token={2}&v={3}&limit={4}", latitude, longitude, this._accessToken, _fourSqaureVersion,limit);
             string result = _apiAccess.GetResponse();
             List<Venue> listOfVenue = GetResultList<Venue>(result,"response.venues");
             return listOfVenue;
         }
 
-        public FourSquareEntityItems<Tip> GetVenueTips(string venueId,Enumerations.Sort sort=Enumerations.Sort.recent,int limit=10,int offset=100)
+        public FourSquareEntityItems<Tip> GetVenueTips(string venueId,Enumerations.Sort sort=Enumerations.Sort.recent,int limit=10,int offset=0)
         {
             _apiAccess.Uri = string.Format("https://api.foursquare.com/v2/venues/{0}/tips?sort={1}&limit={2}&offset={3}&oauth_token={4}&v={5}", venueId, sort, limit, offset, this._accessToken, _fourSqaureVersion);
             string result = _apiAccess.GetResponse();
@@ -140,7 +142,7 @@ namespace FourSquare.Core
                 
                 foreach (string key in param.Keys)
                 {
-                    sb.Append(string.Format("{0}={1}&",key,param[key]));
+                    sb.Append(string.Format("{0}={1}&",WebUtility.UrlEncode(key),WebUtility.UrlEncode(param[key])));
                 }
 
                 sb.Append(string.Format("oauth_token={0}&v={1}", this._accessToken, _fourSqaureVersion));
@@ -160,7 +162,7 @@ namespace FourSquare.Core
             else
                 urlAppender = string.Format("oauth_token={0}&v={1}", this._accessToken, _fourSqaureVersion);
             
-            _apiAccess.Uri = string.Format("https://api.foursquare.com/v2/venues/trending?ll={0},{1}&limit={2}&radius={3}&{4}",
+            _apiAccess.Uri = string.Format(CultureInfo.InvariantCulture, "https://api.foursquare.com/v2/venues/trending?ll={0},{1}&limit={2}&radius={3}&{4}",
                 latitude, longitude,limit,radius,urlAppender);
             
             string result = _apiAccess.GetResponse();
@@ -172,10 +174,10 @@ namespace FourSquare.Core
         {
             string latLongString = "";
             if(latitude!=null && longitude!=null)
-                latLongString = string.Format("&ll={0},{1}",latitude,longitude);
+                latLongString = string.Format(CultureInfo.InvariantCulture, "&ll={0},{1}",latitude,longitude);
 
-            _apiAccess.Uri = string.Format("https://api.foursquare.com/v2/venues/explore?&near={0}&limit={1}&radius={2}&section={3}&query={4}&friendVisit={5}&novelty={6}&oauth_token={7}&v={8}{9}",
-                near, limit,radius,section,query,friendVisit,novelty, this._accessToken, _fourSqaureVersion,latLongString);
+            _apiAccess.Uri = string.Format(CultureInfo.InvariantCulture, "https://api.foursquare.com/v2/venues/explore?&near={0}&limit={1}&radius={2}&section={3}&query={4}&friendVisit={5}&novelty={6}&oauth_token={7}&v={8}{9}",
+                WebUtility.UrlEncode(near), limit,radius,section,WebUtility.UrlEncode(query),friendVisit,novelty, this._accessToken, _fourSqaureVersion,latLongString);
 
             string result = _apiAccess.GetResponse();
             Explore venues = GetEntity<Explore>(result, "response");
@@ -289,7 +291,7 @@ namespace FourSquare.Core
         public List<User> SearchUser(string name="", string email="",string twitterSource="",string fbid="",string twitter="",string phone="")
         {
             _apiAccess.Uri = string.Format("https://api.foursquare.com/v2/users/search?name={0}&email={1}&twitterSource={2}&fbid={3}&twitter={4}&phone={5}&oauth_token={6}&v={7}",
-                name,email,twitterSource,fbid,twitter,phone, this._accessToken, _fourSqaureVersion);
+                WebUtility.UrlEncode(name),WebUtility.UrlEncode(email),WebUtility.UrlEncode(twitterSource),WebUtility.UrlEncode(fbid),WebUtility.UrlEncode(twitter),WebUtility.UrlEncode(phone), this._accessToken, _fourSqaureVersion);
             string result = _apiAccess.GetResponse();
             List<User> listOfUser = GetResultList<User>(result, "response.results");
             return listOfUser;

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using FourSquare.Domain.Entities;
 using FourSquare.Domain.Enums;
@@ -15,6 +17,20 @@ namespace FourSquare.Core.Tests
             return string.Join(",", venues.Select(v => v.Id));
         }
 
+        static T InGerman<T>(Func<T> call)
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                return call();
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
         [Fact]
         public void GetVenueById()
         {
@@ -27,14 +43,15 @@ namespace FourSquare.Core.Tests
         public void VenueSearches()
         {
             Assert.Equal("v4,v5,v6", Ids(core.GetNearVenue("paris")));
-            Assert.Equal("v2,v1", Ids(core.GetVenueByLatLong(52.4934m, 13.3879m, 2)));
+            Assert.Equal("v2,v1", Ids(InGerman(() => core.GetVenueByLatLong(52.4934m, 13.3879m, 2))));
             Assert.Equal("v3", Ids(core.GetVenue(new Dictionary<string, string> { { "near", "Berlin" }, { "query", "coffee" } })));
+            Assert.Equal("v6", Ids(core.GetVenue(new Dictionary<string, string> { { "near", "Paris" }, { "query", "C&A" } })));
         }
 
         [Fact]
         public void GetTrendingVenue()
         {
-            Assert.Equal("v2,v1", Ids(core.GetTrendingVenue(52.52, 13.40)));
+            Assert.Equal("v2,v1", Ids(InGerman(() => core.GetTrendingVenue(52.52, 13.40))));
         }
 
         [Fact]
@@ -42,7 +59,7 @@ namespace FourSquare.Core.Tests
         {
             Explore explore = core.GetRecommendedAndPopularVenues("Berlin", section: Enumerations.Section.coffee);
             Assert.Equal("v1,v3", Ids(explore.Groups.Single().Items.Select(i => i.Venue)));
-            explore = core.GetRecommendedAndPopularVenues(latitude: 52.52m, longitude: 13.40m, radius: 5000, novelty: Enumerations.Novelty.@new);
+            explore = InGerman(() => core.GetRecommendedAndPopularVenues(latitude: 52.52m, longitude: 13.40m, radius: 5000, novelty: Enumerations.Novelty.@new));
             Assert.Equal("v1,v3", Ids(explore.Groups.Single().Items.Select(i => i.Venue)));
         }
 
@@ -52,6 +69,7 @@ namespace FourSquare.Core.Tests
             var tips = core.GetVenueTips("v1", Enumerations.Sort.popular, 2, 0);
             Assert.Equal(3, tips.Count);
             Assert.Equal(new[] { "t1", "t3" }, tips.Items.Select(t => t.Id));
+            Assert.Equal(3, core.GetVenueTips("v1").Items.Count);
         }
 
         [Fact]
@@ -81,6 +99,7 @@ namespace FourSquare.Core.Tests
         {
             Assert.Equal("Martin", core.GetUserById("u2").LastName);
             Assert.Equal("u3", core.SearchUser(name: "weber").Single().Id);
+            Assert.Equal("u3", core.SearchUser(email: "clara+fsq@example.com").Single().Id);
         }
 
         [Fact]
